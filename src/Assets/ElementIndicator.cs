@@ -10,7 +10,7 @@ public class ElementIndicator : MonoBehaviour
 
     private bool scaled;
 
-    public static float Multiplicator;
+    public static float Multiplicator = 1;
 
     // Start is called before the first frame update
     private void Start()
