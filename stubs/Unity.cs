@@ -252,18 +252,17 @@ public class Renderer : Component
     public bool isVisible => Camera.main?.Sees(transform.position) == true;
 }
 
+// An orthographic view 10 units high, on a screen of 1600 x 1000 pixels.
 public class Camera : Component
 {
-    public float orthographicSize = 5;
-    public int pixelWidth = 1600, pixelHeight = 1000;
+    private const float pixelWidth = 1600, pixelHeight = 1000, halfHeight = 5, halfWidth = halfHeight * pixelWidth / pixelHeight;
     public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault();
-    private float halfWidth => orthographicSize * pixelWidth / pixelHeight;
 
     internal bool Sees(Vector3 p) =>
-        MathF.Abs(p.x - transform.position.x) <= halfWidth && MathF.Abs(p.y - transform.position.y) <= orthographicSize;
+        MathF.Abs(p.x - transform.position.x) <= halfWidth && MathF.Abs(p.y - transform.position.y) <= halfHeight;
 
     public Vector3 ScreenToWorldPoint(Vector3 screen) => transform.position +
-        new Vector3((screen.x / pixelWidth * 2 - 1) * halfWidth, (screen.y / pixelHeight * 2 - 1) * orthographicSize, 0);
+        new Vector3((screen.x / pixelWidth * 2 - 1) * halfWidth, (screen.y / pixelHeight * 2 - 1) * halfHeight, 0);
 }
 
 // A box centred on its object.
