@@ -66,7 +66,7 @@ public static class Host
             ("mouse", _) => () => Input.mousePosition = new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0),
             ("wait", _) => () => frames = int.Parse(w[1]),
             ("other", "create") => () => PhotonNetwork.CreateRoom(w[2],
-                new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new Hashtable { { "psw", w.ElementAtOrDefault(3) ?? "" } } }, Other),
+                new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new Hashtable { { "psw", w.ElementAtOrDefault(3) ?? "" }, { "locked", w.Length > 3 } } }, Other),
             ("other", "join") => () => PhotonNetwork.JoinRoom(w[2], Other),
             ("other", "leave") => () => PhotonNetwork.LeaveRoom(Other),
             ("other", "set") => () => PhotonNetwork.SetPlayerCustomProperties(new Hashtable { { w[2], bool.TryParse(w[3], out var b) ? b : w[3] } }, Other),

@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN 2 and the Photon cloud (Photon.Pun), not Photon itself: one in-memory server inside the
 // process. PhotonNetwork acts for LocalPlayer, or for the player given last (the other player's machine, played by
-// the example); callbacks reach the scene only for LocalPlayer.
+// the example); callbacks reach the scene only for LocalPlayer. The lobby is sent the rooms that change.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,9 +51,9 @@ public static class PhotonNetwork
         if (players.Contains(LocalPlayer)) Array.ForEach(Object.FindObjectsOfType<MonoBehaviourPunCallbacks>(), callback);
     }
 
-    private static void RoomsChanged()
+    private static void RoomsChanged(params Room[] changed)
     {
-        if (inLobby) Call([LocalPlayer], c => c.OnRoomListUpdate(new List<RoomInfo>(rooms)));
+        if (inLobby) Call([LocalPlayer], c => c.OnRoomListUpdate(new List<RoomInfo>(changed)));
     }
 
     public static void ConnectUsingSettings() => Call([LocalPlayer], c => c.OnConnectedToMaster());
@@ -61,7 +61,7 @@ public static class PhotonNetwork
     public static void JoinLobby()
     {
         inLobby = true;
-        RoomsChanged();
+        RoomsChanged([.. rooms]);
     }
 
     public static void LeaveLobby() => inLobby = false;
@@ -94,7 +94,7 @@ public static class PhotonNetwork
         room.players.Add(player);
         Call([player], c => c.OnJoinedRoom());
         Call(room.players.Where(p => p != player), c => c.OnPlayerEnteredRoom(player));
-        RoomsChanged();
+        RoomsChanged(room);
         return true;
     }
 
@@ -109,7 +109,7 @@ public static class PhotonNetwork
         Call([player], c => c.OnLeftRoom());
         Call([player], c => c.OnConnectedToMaster());
         Call(room.players, c => c.OnPlayerLeftRoom(player));
-        RoomsChanged();
+        RoomsChanged(room);
     }
 
     public static void SetPlayerCustomProperties(Hashtable properties, Player player = null)

@@ -27,6 +27,7 @@ namespace Photon.Realtime
         public Hashtable CustomProperties;
         internal readonly List<Player> players = new();
         public int PlayerCount => players.Count;
+        public bool RemovedFromList => PlayerCount == 0;
     }
 
     public class Room : RoomInfo

@@ -110,7 +110,8 @@ public class JobTests
         Assert.EndsWith("PlayerItem(Clone): \"Moi\"", screen);
         Assert.DoesNotContain("PasswordJoin", screen);
         Assert.True(PhotonNetwork.IsMasterClient);
-        Assert.Equal((2, "secret"), (PhotonNetwork.CurrentRoom.MaxPlayers, PhotonNetwork.CurrentRoom.CustomProperties["psw"]));
+        var properties = PhotonNetwork.CurrentRoom.CustomProperties;
+        Assert.Equal((2, "secret", true), (PhotonNetwork.CurrentRoom.MaxPlayers, properties["psw"], properties["locked"]));
     }
 
     [Fact]

@@ -10,6 +10,7 @@ public class LobbyManager : MonoBehaviourPunCallbacks
 {
     private readonly List<RoomItem> roomItemList = new();
     private readonly List<PlayerItem> playerItemList = new();
+    private readonly Dictionary<string, RoomInfo> rooms = new();
 
     [SerializeField] private TMP_InputField roomInputField;
     [SerializeField] private GameObject lobbyPanel;
@@ -43,19 +44,21 @@ public class LobbyManager : MonoBehaviourPunCallbacks
 
         var customProperties = new Hashtable();
         customProperties.Add("psw", passwordCreate.text);
+        customProperties.Add("locked", !string.IsNullOrEmpty(passwordCreate.text));
 
         PhotonNetwork.CreateRoom(roomInputField.text,
             new RoomOptions
             {
                 MaxPlayers = 2,
                 CustomRoomProperties = customProperties,
-                CustomRoomPropertiesForLobby = new[] { "psw" }
+                CustomRoomPropertiesForLobby = new[] { "locked" }
             });
     }
 
     public override void OnJoinedRoom()
     {
         base.OnJoinedRoom();
+        rooms.Clear();
         var psw = getPsw(PhotonNetwork.CurrentRoom.CustomProperties);
 
         var hashtable = new Hashtable() { { "logged", false } };
@@ -85,19 +88,22 @@ public class LobbyManager : MonoBehaviourPunCallbacks
 
     public override void OnRoomListUpdate(List<RoomInfo> roomList)
     {
+        foreach (var r in roomList)
+            if (r.RemovedFromList) rooms.Remove(r.Name);
+            else rooms[r.Name] = r;
         if (Time.time < nextUpdate) return;
         nextUpdate = Time.time + timeBetweenUpdate;
         base.OnRoomListUpdate(roomList);
         foreach (var item in roomItemList) Destroy(item.gameObject);
         roomItemList.Clear();
 
-        foreach (var r in roomList)
+        foreach (var r in rooms.Values)
             if (r.PlayerCount < r.MaxPlayers)
             {
                 var item = Instantiate(roomItemPrefabs, contentRoom);
                 item.gameObject.SetActive(true);
-                var psw = getPsw(r.CustomProperties);
-                item.SetRoomName(r.Name, !string.IsNullOrEmpty(psw));
+                r.CustomProperties.TryGetValue("locked", out var locked);
+                item.SetRoomName(r.Name, System.Convert.ToBoolean(locked));
                 roomItemList.Add(item);
             }
     }

@@ -61,7 +61,7 @@ public class SoulScript : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.LeftShift) && dash > 0)
         {
-            transform.position += pc.LastMoveDirection * dashDistance;
+            transform.position += pc.LastMoveDirection.normalized * dashDistance;
             dash--;
             SoulInterface.Instance.setNbFeuFollet(dash * _dashCost + feuFollet);
         }
