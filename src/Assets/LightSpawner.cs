@@ -23,9 +23,7 @@ public class LightSpawner : MonoBehaviour
         if (!spawned)
         {
             var pos = getRandomPosition();
-            var prefab = PhotonNetwork
-                .Instantiate(lightPrefab.gameObject.name, pos.position, Quaternion.identity)
-                .GetComponent<Light>();
+            PhotonNetwork.Instantiate(lightPrefab.gameObject.name, pos.position, Quaternion.identity);
             spawned = true;
             last = pos;
         }
@@ -33,13 +31,11 @@ public class LightSpawner : MonoBehaviour
 
     private Transform getRandomPosition()
     {
-        int index;
         Transform pos;
         do
         {
-            index = Random.Range(0, positions.Count);
-            pos = positions[index];
-        } while (!(pos != last));
+            pos = positions[Random.Range(0, positions.Count)];
+        } while (pos == last);
 
         return pos;
     }
