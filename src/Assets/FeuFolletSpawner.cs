@@ -33,10 +33,10 @@ public class FeuFolletSpawner : MonoBehaviour
         else if (count < maxCount && Time.time >= nextTime)
         {
             var index = getRandomPosition();
-            var prefab = PhotonNetwork
+            var newFeuFollet = PhotonNetwork
                 .Instantiate(feuFollet.gameObject.name, positions.ElementAt(index).Key.position, Quaternion.identity)
                 .GetComponent<FeuFollet>();
-            prefab.PositionIndex = index;
+            newFeuFollet.PositionIndex = index;
             positions[positions.ElementAt(index).Key] = false;
             count++;
             nextTime = count == maxCount ? -1 : Time.time + delay;

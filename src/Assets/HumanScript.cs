@@ -25,7 +25,7 @@ public class HumanScript : MonoBehaviour
     private void Update()
     {
         if (!view.IsMine) return;
-        moveOnHande(getAngle());
+        moveOnHand(getAngle());
     }
 
     private void OnCollisionEnter2D(Collision2D collision)
@@ -43,7 +43,7 @@ public class HumanScript : MonoBehaviour
         return angle;
     }
 
-    private void moveOnHande(float angle)
+    private void moveOnHand(float angle)
     {
         inHand.transform.eulerAngles = new Vector3(0f, 0f, angle - 90);
     }

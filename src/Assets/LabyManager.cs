@@ -16,9 +16,9 @@ public class LabyManager : MonoBehaviour
         _instance = this;
     }
 
-    public void addLaby(LabyScrypt g)
+    public void addLaby(LabyScrypt laby)
     {
-        Labys.Add(g);
+        Labys.Add(laby);
         if(laby_count == Labys.Count)
         {
             ffSpawner.InitList();
