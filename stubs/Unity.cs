@@ -138,7 +138,6 @@ public class GameObject : Object
         SceneManager.objects.Add(this);
     }
 
-    public GameObject gameObject => this;
     public bool activeSelf => self;
     public bool activeInHierarchy => self && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

@@ -161,7 +161,7 @@ public class LobbyManager : MonoBehaviourPunCallbacks
             item.gameObject.SetActive(true);
             p.CustomProperties.TryGetValue("logged", out var temp);
             var logged = System.Convert.ToBoolean(temp);
-            allLogged = allLogged ? logged : false;
+            allLogged = allLogged && logged;
             item.SetPlayerName(p.NickName, logged);
             playerItemList.Add(item);
         }

@@ -12,7 +12,7 @@ public class SpawnLaby : MonoBehaviour
     {
         if (!PhotonNetwork.IsMasterClient) return;
         var index = Random.Range(0, Labys.Count);
-        laby = PhotonNetwork.Instantiate(Labys[index].gameObject.name, transform.position, Quaternion.identity);
+        laby = PhotonNetwork.Instantiate(Labys[index].name, transform.position, Quaternion.identity);
         LabyManager.Instance.addLaby(laby.GetComponent<LabyScrypt>());
     }
 }
